@@ -316,9 +316,8 @@ public class GameController : MonoBehaviour
             newLevel = Instantiate(instructionLevel);
         }
                 
-        // Enemy count is taken from the list of spawn slots, including any null slots that
-        // LevelInfo skips.
-        enemysAlive = newLevel.GetComponent<LevelInfo>().enemyPos.Count;
+        // Enemy count is taken from the set spawn slots only, as LevelInfo skips null slots.
+        enemysAlive = newLevel.GetComponent<LevelInfo>().enemyPos.FindAll(pos => pos != null).Count;
         curAmmo = newLevel.GetComponent<LevelInfo>().ammo;
         goldAmmo = newLevel.GetComponent<LevelInfo>().ammoGold;
 
@@ -579,9 +578,9 @@ public class GameController : MonoBehaviour
             }
         }
 
-        // Random.Range with ints excludes the upper bound, so the highest unlocked location is
-        // never picked, and with maxLoc 0 the result is always 0.
-        OnlineLocation = Random.Range(0, maxLoc);
+        // Random.Range with ints excludes the upper bound, so maxLoc + 1 lets the highest unlocked
+        // location be picked.
+        OnlineLocation = Random.Range(0, maxLoc + 1);
         OnlineEnemy = Random.Range(0, onlineCharPrefabs.Length);
 
         EnNickname = "Bullet" + Random.Range(0, 9999);
@@ -659,7 +658,7 @@ public class GameController : MonoBehaviour
             }
         }
 
-        OnlineLocation = Random.Range(0, maxLoc);
+        OnlineLocation = Random.Range(0, maxLoc + 1);
         // Passing -1 keeps the previously chosen OnlineEnemy.
         if (enId != -1)
         {

@@ -64,7 +64,7 @@ public class GameTest : MonoBehaviour
 
         GameObject newLevel = Instantiate(Levels[Level]);
 
-        enemysAlive = newLevel.GetComponent<LevelInfo>().enemyPos.Count;
+        enemysAlive = newLevel.GetComponent<LevelInfo>().enemyPos.FindAll(pos => pos != null).Count;
 
         gameStarted = true;
     }

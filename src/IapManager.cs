@@ -24,6 +24,8 @@ public class IapManager : MonoBehaviour, IStoreListener
         }
 
         Instance = this;
+
+        UnityPurchasing.Initialize(this, ConfigurationBuilder.Instance(StandardPurchasingModule.Instance()));
     }
 
     public void RestorePurchases()

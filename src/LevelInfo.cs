@@ -52,14 +52,13 @@ public class LevelInfo : MonoBehaviour
             {
                 GameObject newEnemy = Instantiate(enemyPrefab, transform);
 
-                // With customEnScale the marker's scale is copied, and a negative x then flips it
-                // back to positive.
+                // With customEnScale the marker's scale is copied as it is; otherwise a negative x
+                // on the marker mirrors the enemy.
                 if (customEnScale)
                 {
                     newEnemy.transform.localScale = enePos.localScale;
                 }
-
-                if(enePos.localScale.x < 0)
+                else if(enePos.localScale.x < 0)
                 {
                     newEnemy.transform.localScale = new Vector3(-newEnemy.transform.localScale.x, newEnemy.transform.localScale.y, newEnemy.transform.localScale.z);
                 }
