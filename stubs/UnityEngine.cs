@@ -297,7 +297,6 @@ namespace UnityEngine
 
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 right => new Vector3(1, 0, 0);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude > 0 ? this / magnitude : zero;
 
@@ -313,8 +312,6 @@ namespace UnityEngine
             Vector3 d = target - current;
             return d.magnitude <= maxDistanceDelta ? target : current + d / d.magnitude * maxDistanceDelta;
         }
-
-        public override string ToString() => $"({x:0.##}, {y:0.##}, {z:0.##})";
     }
 
     /// <summary>A rotation about z only (the game is 2D), kept as Euler angles.</summary>
@@ -358,7 +355,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime => fixedDeltaTime;
         public static float fixedDeltaTime => 0.02f;
     }
 
@@ -458,9 +454,14 @@ namespace UnityEngine
     public class AudioSource : Component
     {
         public bool mute;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
     }
 
     public class Rigidbody2D : Component
