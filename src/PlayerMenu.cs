@@ -23,6 +23,7 @@ GameObject ammoMenu = Instantiate(onlineAmmo, ammoPos.transform);
             childTransform.transform.parent = MenuController.Instance.transform;
             AmmoMenu ammoMenuScript = ammoMenu.GetComponent<AmmoMenu>();
             ammoMenuScript.SetTarget(item.anchoredPosition);
+            Destroy(childTransform);
         }
     }
 

@@ -159,6 +159,7 @@ public class GameTests
     public void MenuGunmanFiresAMenuBullet()
     {
         Start();
+        int objects = Object.FindObjectsOfType<Transform>().Length;
         Do("tap 400 300");
         AmmoMenu bullet = Object.FindObjectOfType<AmmoMenu>();
         Vector3 start = bullet.transform.localPosition;
@@ -166,6 +167,7 @@ public class GameTests
         Assert.True(Vector3.Distance(bullet.transform.localPosition, new Vector3(600, 300)) < Vector3.Distance(start, new Vector3(600, 300)) - 50);
         Do("wait 0.9");
         Assert.Null(Object.FindObjectOfType<AmmoMenu>());
+        Assert.Equal(objects, Object.FindObjectsOfType<Transform>().Length);
     }
 
     static (PlayerOnline player, PlayerOnline computer) Duel(float computerAngle)
