@@ -33,10 +33,8 @@ public class ADSManager : MonoBehaviour, IRewardedVideoAdListener, IInterstitial
     private void Awake()
     {
         Instance = this;
-        string appKey = string.Empty;
-        appKey = androidKey;
 
-        Appodeal.initialize(appKey, Appodeal.INTERSTITIAL | Appodeal.BANNER_BOTTOM | Appodeal.REWARDED_VIDEO);
+        Appodeal.initialize(androidKey, Appodeal.INTERSTITIAL | Appodeal.BANNER_BOTTOM | Appodeal.REWARDED_VIDEO);
         Appodeal.setSmartBanners(false);
         Appodeal.setRewardedVideoCallbacks(this);
         Appodeal.setInterstitialCallbacks(this);

@@ -12,10 +12,6 @@ public class IapManager : MonoBehaviour, IStoreListener
     private static IStoreController m_StoreController;          // The Unity Purchasing system.
     private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
 
-    public IapManager()
-    {
-
-    }
     private void Awake()
     {
         if (Application.platform != RuntimePlatform.IPhonePlayer && Application.platform != RuntimePlatform.OSXPlayer ||PlayerPrefs.GetInt("Restored") == 1)
