@@ -13,25 +13,25 @@ public class PlayerMenu : MonoBehaviour
         {
 GameObject ammoMenu = Instantiate(onlineAmmo, ammoPos.transform);
             ammoMenu.transform.parent = MenuController.Instance.transform;
-            GameObject childTransform = new GameObject();
-            childTransform.AddComponent<RectTransform>();
-            childTransform.transform.parent = targetPos.transform.parent;
-            RectTransform item = childTransform.GetComponent<RectTransform>();
-            item.anchorMax = Vector2.zero;
-            item.anchorMin = Vector2.zero;
-            item.anchoredPosition = targetPos.anchoredPosition;
-            childTransform.transform.parent = MenuController.Instance.transform;
+            GameObject targetMarker = new GameObject();
+            targetMarker.AddComponent<RectTransform>();
+            targetMarker.transform.parent = targetPos.transform.parent;
+            RectTransform markerRect = targetMarker.GetComponent<RectTransform>();
+            markerRect.anchorMax = Vector2.zero;
+            markerRect.anchorMin = Vector2.zero;
+            markerRect.anchoredPosition = targetPos.anchoredPosition;
+            targetMarker.transform.parent = MenuController.Instance.transform;
             AmmoMenu ammoMenuScript = ammoMenu.GetComponent<AmmoMenu>();
-            ammoMenuScript.SetTarget(item.anchoredPosition);
-            Destroy(childTransform);
+            ammoMenuScript.SetTarget(markerRect.anchoredPosition);
+            Destroy(targetMarker);
         }
     }
 
     private void FixedUpdate()
     {
         Vector3 localPoint = transform.InverseTransformPoint(Input.mousePosition);
-        float r = Mathf.Atan2(localPoint.x, localPoint.y);
-        var a = r * (Mathf.Rad2Deg);
-        charHand.rotation = Quaternion.Euler(0, 0, (-a+73));
+        float radians = Mathf.Atan2(localPoint.x, localPoint.y);
+        var degrees = radians * Mathf.Rad2Deg;
+        charHand.rotation = Quaternion.Euler(0, 0, (-degrees+73));
     }
 }
