@@ -81,35 +81,35 @@ public class LevelOnline : MonoBehaviour
             }
             else
             {
-                GameObject newEnemy2 = Instantiate(GameController.Instance.onlineCharPrefabs[charNumb], transform);
-                newEnemy2.GetComponent<PlayerOnline>().isPlayer = true;
-                newEnemy2.transform.localPosition = Char2.transform.localPosition;
+                GameObject newChar = Instantiate(GameController.Instance.onlineCharPrefabs[charNumb], transform);
+                newChar.GetComponent<PlayerOnline>().isPlayer = true;
+                newChar.transform.localPosition = Char2.transform.localPosition;
 
-                newEnemy2.transform.localScale = Char2.transform.localScale;
-
-                if (!OneVsOne)
-                {
-                    newEnemy2.GetComponent<PlayerOnline>().Setup(PlayerPrefs.GetString("Nickname"), true, false);
-                }
-                else
-                {
-                    newEnemy2.GetComponent<PlayerOnline>().Setup("Player 1", true, true);
-                }
-                GameObject newChar = Instantiate(GameController.Instance.onlineCharPrefabs[enNumb], transform);
-
-                newChar.transform.localPosition = Char1.transform.localPosition;
-                newChar.transform.localScale = Char1.transform.localScale;
-
-                newChar.GetComponent<PlayerOnline>().eulersMin = Char1.GetComponent<PlayerOnline>().eulersMin;
-                newChar.GetComponent<PlayerOnline>().eulersMax = Char1.GetComponent<PlayerOnline>().eulersMax;
+                newChar.transform.localScale = Char2.transform.localScale;
 
                 if (!OneVsOne)
                 {
-                    newChar.GetComponent<PlayerOnline>().Setup(enNick, false, false);
+                    newChar.GetComponent<PlayerOnline>().Setup(PlayerPrefs.GetString("Nickname"), true, false);
                 }
                 else
                 {
-                    newChar.GetComponent<PlayerOnline>().Setup(enNick, false, true);
+                    newChar.GetComponent<PlayerOnline>().Setup("Player 1", true, true);
+                }
+                GameObject newEnemy = Instantiate(GameController.Instance.onlineCharPrefabs[enNumb], transform);
+
+                newEnemy.transform.localPosition = Char1.transform.localPosition;
+                newEnemy.transform.localScale = Char1.transform.localScale;
+
+                newEnemy.GetComponent<PlayerOnline>().eulersMin = Char1.GetComponent<PlayerOnline>().eulersMin;
+                newEnemy.GetComponent<PlayerOnline>().eulersMax = Char1.GetComponent<PlayerOnline>().eulersMax;
+
+                if (!OneVsOne)
+                {
+                    newEnemy.GetComponent<PlayerOnline>().Setup(enNick, false, false);
+                }
+                else
+                {
+                    newEnemy.GetComponent<PlayerOnline>().Setup(enNick, false, true);
                 }
             }
         }
@@ -166,35 +166,35 @@ public class LevelOnline : MonoBehaviour
             }
             else
             {
-                GameObject newEnemy2 = Instantiate(GameController.Instance.onlineCharPrefabs[charNumb], transform);
-                newEnemy2.GetComponent<PlayerOnline>().isPlayer = true;
-                newEnemy2.transform.localPosition = Char2.transform.localPosition;
+                GameObject newChar = Instantiate(GameController.Instance.onlineCharPrefabs[charNumb], transform);
+                newChar.GetComponent<PlayerOnline>().isPlayer = true;
+                newChar.transform.localPosition = Char2.transform.localPosition;
 
-                newEnemy2.transform.localScale = Char2.transform.localScale;
-
-                if (!OneVsOne)
-                {
-                    newEnemy2.GetComponent<PlayerOnline>().Setup(PlayerPrefs.GetString("Nickname"), true, false);
-                }
-                else
-                {
-                    newEnemy2.GetComponent<PlayerOnline>().Setup("Player 1", true, true);
-                }
-                GameObject newChar = Instantiate(GameController.Instance.onlineCharPrefabs[enNumb], transform);
-
-                newChar.transform.localPosition = Char1.transform.localPosition;
-                newChar.transform.localScale = Char1.transform.localScale;
-
-                newChar.GetComponent<PlayerOnline>().eulersMin = Char1.GetComponent<PlayerOnline>().eulersMin;
-                newChar.GetComponent<PlayerOnline>().eulersMax = Char1.GetComponent<PlayerOnline>().eulersMax;
+                newChar.transform.localScale = Char2.transform.localScale;
 
                 if (!OneVsOne)
                 {
-                    newChar.GetComponent<PlayerOnline>().Setup(enNick, false, false);
+                    newChar.GetComponent<PlayerOnline>().Setup(PlayerPrefs.GetString("Nickname"), true, false);
                 }
                 else
                 {
-                    newChar.GetComponent<PlayerOnline>().Setup(enNick, false, true);
+                    newChar.GetComponent<PlayerOnline>().Setup("Player 1", true, true);
+                }
+                GameObject newEnemy = Instantiate(GameController.Instance.onlineCharPrefabs[enNumb], transform);
+
+                newEnemy.transform.localPosition = Char1.transform.localPosition;
+                newEnemy.transform.localScale = Char1.transform.localScale;
+
+                newEnemy.GetComponent<PlayerOnline>().eulersMin = Char1.GetComponent<PlayerOnline>().eulersMin;
+                newEnemy.GetComponent<PlayerOnline>().eulersMax = Char1.GetComponent<PlayerOnline>().eulersMax;
+
+                if (!OneVsOne)
+                {
+                    newEnemy.GetComponent<PlayerOnline>().Setup(enNick, false, false);
+                }
+                else
+                {
+                    newEnemy.GetComponent<PlayerOnline>().Setup(enNick, false, true);
                 }
             }
 
